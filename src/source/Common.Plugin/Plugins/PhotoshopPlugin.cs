@@ -181,6 +181,7 @@ namespace Common.Plugin.Plugins
 			}
 			string dirApplication = Path.GetDirectoryName(pathApplication);
 
+			_settings.Load();
 			_settings.PhotoshopPath = pathApplication;
 			_settings.Save();
 

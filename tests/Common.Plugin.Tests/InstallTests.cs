@@ -1,5 +1,6 @@
 using Common.Infrastructure.Constants;
 using Common.Infrastructure.Tools;
+using Common.Plugin.Helpers;
 using Common.Plugin.Plugins;
 using Microsoft.Win32;
 using System;
@@ -116,13 +117,20 @@ namespace Common.Plugin.Tests
 			File.WriteAllText(photoshopExe, "exe");
 			var plugins = new PluginManager().GetPluginCollection().ToList();
 			var photoshop = plugins.Single(plugin => plugin.DisplayName == "Photoshop");
+			var lightroom = plugins.Single(plugin => plugin.DisplayName == "Lightroom");
 			Assert.False(photoshop.CanInstall());
 
-			plugins.Single(plugin => plugin.DisplayName == "Lightroom").SetApplicationPath(lightroomExe);
+			lightroom.SetApplicationPath(lightroomExe);
 			photoshop.SetApplicationPath(photoshopExe);
 
 			Assert.True(photoshop.CanInstall());
 			Assert.True(GetPlugin("Lightroom").CanInstall());
+
+			lightroom.SetApplicationPath(lightroomExe);
+			var settings = new LoaderSettings();
+			Assert.True(settings.Load());
+			Assert.Equal(photoshopExe, settings.PhotoshopPath);
+			Assert.Equal(lightroomExe, settings.LightroomPath);
 		}
 	}
 }

@@ -33,6 +33,7 @@ namespace Common.Plugin.Plugins
 
 		public override void SetApplicationPath(string fileName)
 		{
+			_settings.Load();
 			_settings.LightroomPath = fileName;
 			_settings.Save();
 		}

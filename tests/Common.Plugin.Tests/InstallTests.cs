@@ -45,9 +45,9 @@ namespace Common.Plugin.Tests
 			Registry.LocalMachine.DeleteSubKeyTree(_hadAdobeKey ? PhotoshopVersionKey : AdobeKey, false);
 		}
 
-		private static IPlugin GetPlugin(string displayName)
+		private static IPlugin GetPlugin(IPluginManager manager, string displayName)
 		{
-			return new PluginManager().GetPluginCollection().Single(plugin => plugin.DisplayName == displayName);
+			return manager.GetPluginCollection().Single(plugin => plugin.DisplayName == displayName);
 		}
 
 		private string CreatePhotoshopFolder()
@@ -60,7 +60,7 @@ namespace Common.Plugin.Tests
 		[Fact]
 		public void LightroomInstallCopiesPluginWithPlaceholdersReplaced()
 		{
-			var lightroom = GetPlugin("Lightroom");
+			var lightroom = GetPlugin(new PluginManager(), "Lightroom");
 			string appName = AppTools.GetName();
 			var source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SeldazaExport.lrplugin");
 			var target = Path.Combine(_adobeData, "Lightroom", "Modules", $"{appName.Replace(" ", "")}Export.lrplugin");
@@ -92,7 +92,7 @@ namespace Common.Plugin.Tests
 			}
 			var source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Seldaza.8bf");
 			var targets = new[] { Path.Combine(appDir, "Plug-ins", "Filters", "Seldaza.8bf"), Path.Combine(appDir, "Plug-ins", "Seldaza.8bf") };
-			var photoshop = GetPlugin("Photoshop");
+			var photoshop = GetPlugin(new PluginManager(), "Photoshop");
 			Assert.True(photoshop.CanInstall());
 
 			photoshop.Install();
@@ -115,16 +115,16 @@ namespace Common.Plugin.Tests
 			var photoshopExe = Path.Combine(CreatePhotoshopFolder(), "Photoshop.exe");
 			File.WriteAllText(lightroomExe, "exe");
 			File.WriteAllText(photoshopExe, "exe");
-			var plugins = new PluginManager().GetPluginCollection().ToList();
-			var photoshop = plugins.Single(plugin => plugin.DisplayName == "Photoshop");
-			var lightroom = plugins.Single(plugin => plugin.DisplayName == "Lightroom");
+			var manager = new PluginManager();
+			var photoshop = GetPlugin(manager, "Photoshop");
+			var lightroom = GetPlugin(manager, "Lightroom");
 			Assert.False(photoshop.CanInstall());
 
 			lightroom.SetApplicationPath(lightroomExe);
 			photoshop.SetApplicationPath(photoshopExe);
 
 			Assert.True(photoshop.CanInstall());
-			Assert.True(GetPlugin("Lightroom").CanInstall());
+			Assert.True(GetPlugin(new PluginManager(), "Lightroom").CanInstall());
 
 			lightroom.SetApplicationPath(lightroomExe);
 			var settings = new LoaderSettings();

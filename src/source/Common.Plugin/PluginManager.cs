@@ -1,4 +1,5 @@
 using Common.Infrastructure.Tools;
+using Common.Plugin.Constants;
 using Common.Plugin.Factories;
 using Common.Plugin.Plugins;
 using Common.Plugin.Views;
@@ -155,12 +156,12 @@ namespace Common.Plugin
 
 		private void SetPresetUuid(List<string> args)
 		{
-			var hasPresetID = args.Contains("-MPPresetID");
+			var hasPresetID = args.Contains(Attributes.PresetId);
 			if (!hasPresetID)
 			{
 				return;
 			}
-			int propIndex = args.IndexOf("-MPPresetID");
+			int propIndex = args.IndexOf(Attributes.PresetId);
 			PresetUuid = args.ElementAt(propIndex + 1);
 		}
 	}

@@ -1,4 +1,5 @@
 using Common.Infrastructure.Tools;
+using Common.Plugin.Constants;
 using Common.Plugin.Helpers;
 using System;
 using System.Collections.Generic;
@@ -59,7 +60,7 @@ namespace Common.Plugin.Plugins
 
 		public override bool Initialize(IEnumerable<string> args)
 		{
-			if (args.Contains("-preset"))
+			if (args.Contains(Attributes.Preset))
 			{
 				OnPresetDetected(args);
 			}
@@ -97,12 +98,12 @@ namespace Common.Plugin.Plugins
 
 		public override string GetResultPath(List<string> args)
 		{
-			bool hasFile = args.Contains("-MPFilePath");
+			bool hasFile = args.Contains(Attributes.FileExtPath);
 			if (!hasFile)
 			{
 				return string.Empty;
 			}
-			int propIndex = args.IndexOf("-MPFilePath");
+			int propIndex = args.IndexOf(Attributes.FileExtPath);
 			return EncodingTool.Base64ToUtf8(args.ElementAt(propIndex + 1));
 		}
 
@@ -110,7 +111,7 @@ namespace Common.Plugin.Plugins
 		{
 			var singleResultPath = GetResultPath(args);
 			var results = new List<string>();
-			if (args.Contains("-MPFilePath") && File.Exists(singleResultPath))
+			if (args.Contains(Attributes.FileExtPath) && File.Exists(singleResultPath))
 			{
 				var imagesFromFile = File.ReadAllLines(singleResultPath);
 				File.Delete(singleResultPath);
@@ -184,7 +185,7 @@ namespace Common.Plugin.Plugins
 
 		private void OnPresetDetected(IEnumerable<string> args)
 		{
-			int propIndex = args.ToList().IndexOf("-preset");
+			int propIndex = args.ToList().IndexOf(Attributes.Preset);
 			string targetPresetPath = args.ElementAt(propIndex + 1);
 			try
 			{
@@ -202,12 +203,12 @@ namespace Common.Plugin.Plugins
 
 		private void SetImportPathContainer(IEnumerable<string> args)
 		{
-			bool hasImportPath = args.Contains("-MPImportResPath");
+			bool hasImportPath = args.Contains(Attributes.PathContainer);
 			if (!hasImportPath)
 			{
 				return;
 			}
-			int propIndex = args.ToList().IndexOf("-MPImportResPath");
+			int propIndex = args.ToList().IndexOf(Attributes.PathContainer);
 			string encodedPath = args.ElementAt(propIndex + 1);
 			_importPathContainer = EncodingTool.Base64ToUtf8(encodedPath);
 		}

@@ -1,4 +1,5 @@
 using Common.Infrastructure.Tools;
+using Common.Plugin.Constants;
 using Common.Plugin.Helpers;
 using Microsoft.Win32;
 using System;
@@ -152,9 +153,9 @@ namespace Common.Plugin.Plugins
 			var singleResultPath = GetResultPath(args);
 			var paths = new List<string>();
 
-			if (args.Contains("-MPResPath"))
+			if (args.Contains(Attributes.ResultPath))
 			{
-				int startIndex = args.IndexOf("-MPResPath");
+				int startIndex = args.IndexOf(Attributes.ResultPath);
 				int extraCount = args.Count - startIndex - 1;
 				var encodedPaths = args.GetRange(startIndex + 1, extraCount);
 				foreach (var path in encodedPaths)

@@ -18,7 +18,7 @@ namespace Common.Plugin.Plugins
 
 		private string _presetPath;
 
-		private string _sourcePluginPath => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SeldazaExport.lrplugin");
+		private string _sourcePluginPath => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Pathes.PluginSource);
 
 		private string _targetPluginPath;
 
@@ -123,7 +123,7 @@ namespace Common.Plugin.Plugins
 		protected override List<string> GetCurrentPluginFilesHashes()
 		{
 			var result = new List<string>();
-			var tmpPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Application.ResourceAssembly.GetName().Name, "tmp");
+			var tmpPath = Path.Combine(_appData, Application.ResourceAssembly.GetName().Name, "tmp");
 			if (Directory.Exists(tmpPath))
 			{
 				Directory.Delete(tmpPath, true);
@@ -175,10 +175,10 @@ namespace Common.Plugin.Plugins
 
 		private void InitializePath()
 		{
-			string pluginFileName = $"{_appName.Replace(" ", "")}Export.lrplugin";
-			_targetPluginPath = $"{_appData}{"/Adobe/Lightroom/Modules/"}{pluginFileName}";
+			string pluginFileName = string.Format(Pathes.PluginTarget, _appName.Replace(" ", ""));
+			_targetPluginPath = $"{_appData}{Pathes.Modules}{pluginFileName}";
 			_appPath = Forms.Application.ExecutablePath.Replace("\\", "\\\\");
-			_presetPath = Path.Combine(_appData, _appName, "presets.xml");
+			_presetPath = Path.Combine(_appData, _appName, Pathes.PresetXml);
 
 			_settings.Load();
 		}
@@ -240,9 +240,9 @@ namespace Common.Plugin.Plugins
 			{
 				return;
 			}
-			fileText = fileText.Replace("<appName>", _appName);
-			fileText = fileText.Replace("<pluginPath>", _appPath);
-			fileText = fileText.Replace("<spacelessAppName>", _appName.Replace(" ", ""));
+			fileText = fileText.Replace(Masks.AppName, _appName);
+			fileText = fileText.Replace(Masks.PluginPath, _appPath);
+			fileText = fileText.Replace(Masks.SpacelessAppName, _appName.Replace(" ", ""));
 			try
 			{
 				File.WriteAllText(targetFile, fileText);

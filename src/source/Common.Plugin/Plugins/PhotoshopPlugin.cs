@@ -113,7 +113,7 @@ namespace Common.Plugin.Plugins
 			var inputPath = args.ElementAt(indexOf + 1);
 			var currentNamingFileName = Path.GetFileNameWithoutExtension(inputPath);
 			var fixedAppName = _appName.Replace(" ", "");
-			var newResultFileName = $"{currentNamingFileName}_{fixedAppName}-edit";
+			var newResultFileName = string.Format(Pathes.ResultFileTemplate, currentNamingFileName, fixedAppName);
 			return inputPath.Replace(currentNamingFileName, newResultFileName);
 		}
 

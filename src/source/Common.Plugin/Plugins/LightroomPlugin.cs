@@ -109,12 +109,12 @@ namespace Common.Plugin.Plugins
 
 		public override List<string> GetImagePathes(List<string> args)
 		{
-			var singleResultPath = GetResultPath(args);
+			var imageListPath = GetResultPath(args);
 			var results = new List<string>();
-			if (args.Contains(Attributes.FileExtPath) && File.Exists(singleResultPath))
+			if (args.Contains(Attributes.FileExtPath) && File.Exists(imageListPath))
 			{
-				var imagesFromFile = File.ReadAllLines(singleResultPath);
-				File.Delete(singleResultPath);
+				var imagesFromFile = File.ReadAllLines(imageListPath);
+				File.Delete(imageListPath);
 				results.AddRange(imagesFromFile.Where(path => !string.IsNullOrEmpty(path)));
 			}
 			return results;

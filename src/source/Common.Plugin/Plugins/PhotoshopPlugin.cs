@@ -111,10 +111,10 @@ namespace Common.Plugin.Plugins
 		{
 			int indexOf = args.IndexOf(_targetName);
 			var inputPath = args.ElementAt(indexOf + 1);
-			var currentNamingFileName = Path.GetFileNameWithoutExtension(inputPath);
-			var fixedAppName = _appName.Replace(" ", "");
-			var newResultFileName = string.Format(Pathes.ResultFileTemplate, currentNamingFileName, fixedAppName);
-			return inputPath.Replace(currentNamingFileName, newResultFileName);
+			var inputFileName = Path.GetFileNameWithoutExtension(inputPath);
+			var spacelessAppName = _appName.Replace(" ", "");
+			var newResultFileName = string.Format(Pathes.ResultFileTemplate, inputFileName, spacelessAppName);
+			return inputPath.Replace(inputFileName, newResultFileName);
 		}
 
 		protected override List<string> GetCurrentPluginFilesHashes()
